@@ -54,6 +54,10 @@ public class Game {
     return line.Split(' ').Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : float.NaN).Where(f => !float.IsNaN(f)).ToArray();
   }
 
+  public static float[][] Pairs(List<string> show) {
+    return show.Where(l => l.StartsWith("pair ")).Select(l => Numbers(new List<string> { l }, "pair")).OrderBy(p => p[0]).ToArray();
+  }
+
   public static int Count(IEnumerable<string> output, string text) {
     return output.Count(l => l.Contains(text));
   }
@@ -61,14 +65,16 @@ public class Game {
   // Flies the birds toward the gap ahead of each, plus offset, until the score, a crash or the time.
   public List<string> Fly(float seconds, int score = 1000, float offset = 0) {
     List<string> last = Do("wait 0.02"), all = new List<string>(last);
+    Dictionary<string, float> before = new Dictionary<string, float>();
     for (int step = 0; step < seconds / 0.06f && Count(all, "sound: point") < score && Count(all, "sound: crash") == 0; step++) {
       foreach (string side in new[] { "left", "right" }) {
         float[] bird = Numbers(last, "bird " + side);
         if (bird == null)
           continue;
-        float[] pair = last.Where(l => l.StartsWith("pair ")).Select(l => Numbers(new List<string> { l }, "pair"))
-          .Where(p => p[0] + 1.1f > bird[0]).OrderBy(p => p[0]).First();
-        if (bird[1] < pair[1] + offset - 0.4f)
+        float[] pair = Pairs(last).First(p => p[0] + 1.1f > bird[0]);
+        float ahead = 2 * bird[1] - before.GetValueOrDefault(side, bird[1]);
+        before[side] = bird[1];
+        if (ahead < pair[1] + offset - 0.3f)
           all.AddRange(last = Do(side == "left" ? Left : Right));
       }
       all.AddRange(last = Do("wait 0.04"));

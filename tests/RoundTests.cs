@@ -5,10 +5,6 @@ using UnityEngine;
 using Xunit;
 
 public class RoundTests {
-  static float[][] Pairs(List<string> show) {
-    return show.Where(l => l.StartsWith("pair ")).Select(l => Game.Numbers(new List<string> { l }, "pair")).OrderBy(p => p[0]).ToArray();
-  }
-
   [Fact]
   public void TapsFlapTheBirdOfTheirHalfAtMostSevenTimesASecondAndNotAboveTheTop() {
     Game game = new Game();
@@ -62,7 +58,7 @@ public class RoundTests {
     Game game = new Game();
     game.Do("wait 0.2", "tap 300 400");
     List<string> flight = game.Fly(30, score: 6);
-    float[][] pairs = Pairs(game.Do());
+    float[][] pairs = Game.Pairs(game.Do());
     game.End();
     Assert.Equal(0, Game.Count(flight, "crash"));
     int points = Game.Count(flight, "sound: point from column pair");
@@ -118,7 +114,7 @@ public class RoundTests {
     List<string> again = game.Do(Game.Play, "wait 0.5");
     Assert.Contains(again, l => l.StartsWith("bird left -5.00 0.50 angle 0 ") && l.EndsWith("other_died=False wait_to_start=True"));
     Assert.Contains(again, l => l.StartsWith("bird right 1.74 0.50 angle 0 ") && l.EndsWith("other_died=False wait_to_start=True"));
-    Assert.Equal(new[] { 12f, 19, 26, 33, 40, 47 }, Pairs(again).Select(p => p[0]));
+    Assert.Equal(new[] { 12f, 19, 26, 33, 40, 47 }, Game.Pairs(again).Select(p => p[0]));
     Assert.DoesNotContain(again, l => l.StartsWith("gui "));
     Assert.Contains(again, l => l.StartsWith("sprite tap thumbs prompt"));
     Assert.Contains("gui label 493,96,150,100 \"0\"", game.Do("tap 300 400"));
