@@ -33,6 +33,7 @@ public class MenuTests {
     game.Do(Game.Play, "wait 0.2", Round);
     game.Fly(40, score: 10);
     Assert.Contains("sprite achievement 0.00 0.00 (cook_achievement_sprite)", game.Do(Over));
+    Assert.Equal("3.8", Slider(game.Do(Game.Train, "wait 0.02")));
     game.End();
   }
 

@@ -21,8 +21,7 @@ namespace FB {
     protected abstract IFacebook fb { get; }
 
     void Start() {
-      FacebookSdk.facebook = fb;
-      Console.WriteLine("facebook sdk: using " + fb.GetType().Name);
+      FacebookSdk.Use(fb);
     }
   }
 
@@ -32,6 +31,11 @@ namespace FB {
     public static void Init() {
       if (Application.platform == RuntimePlatform.IPhonePlayer)
         new GameObject("FacebookLoader").AddComponent(Type.GetType("Facebook.IOSFacebookLoader, Assembly-CSharp"));
+    }
+
+    internal static void Use(IFacebook implementation) {
+      facebook = implementation;
+      Console.WriteLine("facebook sdk: using " + implementation.GetType().Name);
     }
   }
 }
