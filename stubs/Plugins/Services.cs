@@ -8,9 +8,9 @@ using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
 
-public enum GoogleGenger { Unknown, Male, Female }
+public enum GoogleGenger { Unknown }
 
-public enum GADBannerSize { BANNER, SMART_BANNER }
+public enum GADBannerSize { SMART_BANNER }
 
 public class GoogleMobileAdBanner {
   public bool visible = true;
@@ -58,11 +58,11 @@ public class AndroidAdMobController : Singletone<AndroidAdMobController> {
   }
 }
 
-public enum GPConnectionState { STATE_UNCONFIGURED, STATE_DISCONNECTED, STATE_CONNECTING, STATE_CONNECTED }
+public enum GPConnectionState { STATE_UNCONFIGURED, STATE_DISCONNECTED, STATE_CONNECTED }
 
-public enum GPCollectionType { COLLECTION_PUBLIC, COLLECTION_SOCIAL }
+public enum GPCollectionType { COLLECTION_PUBLIC }
 
-public enum GPBoardTimeSpan { TIME_SPAN_DAILY, TIME_SPAN_WEEKLY, TIME_SPAN_ALL_TIME }
+public enum GPBoardTimeSpan { TIME_SPAN_ALL_TIME }
 
 public class GooglePlayResult {
   public bool isSuccess;

@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 
 namespace UnityEngine {
-  public enum RuntimePlatform { OSXEditor, WindowsEditor, WindowsPlayer, Android, IPhonePlayer }
+  public enum RuntimePlatform { OSXEditor, WindowsEditor, Android, IPhonePlayer }
 
   public static class Application {
     public static RuntimePlatform platform = RuntimePlatform.Android;
@@ -146,7 +146,6 @@ namespace UnityEngine {
   }
 
   public class Camera : Behaviour {
-    public bool orthographic = true;
     public float orthographicSize = 5;
     public float nearClipPlane = 0.3f;
 
