@@ -31,9 +31,8 @@ public class ColumnPair : MonoBehaviour {
       player = players[1];
     }
     
-    // Reseeds from seconds since startup truncated to int, so pairs woken within the same second
-    // share a seed.
-    Random.seed = (int)Time.realtimeSinceStartup;
+    // Reseeds from the clock, so column layouts differ from launch to launch.
+    Random.seed = (int)System.DateTime.Now.Ticks;
     
     gnd = FindObjectOfType<movingGround>();
     BoxCollider2D gnd_bc2d = gnd.GetComponent<BoxCollider2D>();

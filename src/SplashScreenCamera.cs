@@ -8,8 +8,8 @@ public class SplashScreenCamera : MonoBehaviour {
     Singletone<AndroidAdMobController>.instance.Init(MY_AD_UNIT_ID);
     Singletone<AndroidAdMobController>.instance.SetGender( GoogleGenger.Unknown );
 
-    // Seeds Random from startup time truncated to whole seconds.
-    Random.seed = (int)Time.realtimeSinceStartup;
+    // Seeds Random from the clock, so each launch gets its own sequence.
+    Random.seed = (int)System.DateTime.Now.Ticks;
 
     Singletone<AndroidAdMobController>.instance.addEventListener(
       "on_interstitial_ad_loaded", OnInterstisialsLoaded);

@@ -62,7 +62,8 @@ public class Game {
     return output.Count(l => l.Contains(text));
   }
 
-  // Flies the birds toward the gap ahead of each, plus offset, until the score, a crash or the time.
+  // Flies the birds toward the gap ahead of each, plus offset, until the score, a crash or the time;
+  // it flaps when the bird, at its speed, would be below the gap three readings on.
   public List<string> Fly(float seconds, int score = 1000, float offset = 0) {
     List<string> last = Do("wait 0.02"), all = new List<string>(last);
     Dictionary<string, float> before = new Dictionary<string, float>();
@@ -72,7 +73,7 @@ public class Game {
         if (bird == null)
           continue;
         float[] pair = Pairs(last).First(p => p[0] + 1.1f > bird[0]);
-        float ahead = 2 * bird[1] - before.GetValueOrDefault(side, bird[1]);
+        float ahead = bird[1] + 3 * (bird[1] - before.GetValueOrDefault(side, bird[1]));
         before[side] = bird[1];
         if (ahead < pair[1] + offset - 0.3f)
           all.AddRange(last = Do(side == "left" ? Left : Right));

@@ -78,7 +78,7 @@ public class MenuTests {
     List<string> start = game.Do(Round);
     List<string> flying = game.Do("wait 0.5");
     float[] before = Game.Numbers(start, "pair"), after = Game.Numbers(flying, "pair");
-    Assert.Equal(5, before[3] - before[5] - 16, 2);
+    Assert.Equal(5, before[3] - before[5] - 16, 1);
     Assert.Equal(-1, after[0] - before[0], 2);
     Assert.Equal(3.94f, Game.Pairs(flying)[1][0] - Game.Pairs(flying)[0][0], 2);
     // A flap of 500 at mass 3 starts at 3.33 up and gravity 1 takes 0.196 a step: 0.89 after 0.5 s

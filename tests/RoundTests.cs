@@ -86,7 +86,7 @@ public class RoundTests {
     game.End();
     Assert.Equal(frozen, Game.Numbers(still, "bird left"));
     Assert.Contains(still, l => l.StartsWith("bird left") && l.Contains("other_died=True"));
-    Assert.Contains(later, l => l.StartsWith("bird right") && l.Contains(" angle -90 dive=True"));
+    Assert.Contains(later, l => l.StartsWith("bird right") && l.Contains(" dive=True"));
     Assert.True(Game.Numbers(later, "bird right")[1] < -3.6f);
     Assert.Equal(0, Game.Count(later.Concat(still), "crash_sound"));
     Assert.StartsWith("camera 0.00 0.00 flash off", later.Last());

@@ -39,6 +39,9 @@ public class StartTests {
     Assert.True(pairs.Select(p => p[1]).Distinct().Count() > 1);
     Assert.True(pairs[0][0] < 12);
     game.End();
+    // A later launch lays the columns out anew.
+    string again = Game.Run("wait 0.5\ntap 300 100\nwait 0.5\ntap 300 400\nwait 0.6\nshow\n");
+    Assert.NotEqual(string.Join("\n", started.Where(l => l.StartsWith("pair "))), string.Join("\n", again.Split('\n').Where(l => l.StartsWith("pair "))));
   }
 
   [Fact]
