@@ -218,7 +218,7 @@ public class PlayerScript : MonoBehaviour {
       return movingGround.getTrainBirdSeparation();
     
     // The normal separation is 1.74 - (-5) = 6.74, which puts the main bird at x=-5.
-    return right_player_pos_x-(-5f);
+    return right_player_pos_x-left_player_pos_x;
   }
   
   float getPlayerStartPosX () {
