@@ -37,7 +37,7 @@ public class ColumnPair : MonoBehaviour {
     gnd = FindObjectOfType<movingGround>();
     BoxCollider2D gnd_bc2d = gnd.GetComponent<BoxCollider2D>();
     // Top surface of the ground collider, used as the floor for column heights.
-    gnd_y = ((Vector2)gnd.transform.position).y + gnd_bc2d.size.y/2;
+    gnd_y = gnd.transform.position.y + gnd_bc2d.size.y/2;
     
     boxColliders = GetComponentsInChildren<BoxCollider2D>();
     

@@ -21,13 +21,12 @@ public class MainCamera : MonoBehaviour {
   
   // Use this for initialization
   void Start () {
-    GUITexture ft = FindObjectOfType<GUITexture>();
-    flash_texture = ft;
+    flash_texture = FindObjectOfType<GUITexture>();
     
-    ft.transform.position = new Vector2(0,0);
+    flash_texture.transform.position = new Vector2(0,0);
     // Full-screen overlay used as the white crash flash.
-    ft.pixelInset = new Rect (0,0,Screen.width,Screen.height);
-    ft.enabled = false;
+    flash_texture.pixelInset = new Rect (0,0,Screen.width,Screen.height);
+    flash_texture.enabled = false;
   }
   
   IEnumerator ShakeCoroutine () {

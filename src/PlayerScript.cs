@@ -303,11 +303,9 @@ public class PlayerScript : MonoBehaviour {
   }
   
   public float GetLeftmostPosX () {
-    Vector2 pos = transform.position;
     // Left edge of the first circle collider, which ColumnPair uses to detect when a column has
     // been passed.
-    float lm_x = pos.x + player_colliders[0].center.x - player_colliders[0].radius;
-    return lm_x;
+    return transform.position.x + player_colliders[0].center.x - player_colliders[0].radius;
   }
   
   bool jump;

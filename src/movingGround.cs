@@ -416,9 +416,7 @@ public class movingGround : MonoBehaviour {
   }
 
   public Rect CalcPropRect(float x, float y, float width, float height, int window_width, int window_height) {
-    float w = (float)window_width;
-    float h = (float)window_height;
-    return new Rect(x * w, y * h, width * w, height * h);
+    return new Rect(x * window_width, y * window_height, width * window_width, height * window_height);
   }
 
   /// <summary>
@@ -429,7 +427,7 @@ public class movingGround : MonoBehaviour {
     int width = (int)(w * Screen.width);
     int font_size = 0;
     if (Screen.dpi > 0)
-      font_size = (int)(((float)width / Screen.dpi) * 72);
+      font_size = (int)(width / Screen.dpi * 72);
 
     return font_size;
   }
@@ -437,7 +435,7 @@ public class movingGround : MonoBehaviour {
   private int CalcFont(int points) {
     // Scales a point size by screen width against a 568 px base. For example, 40 on a 1136 px wide
     // screen gives 80.
-    return (int)((float)points * (float)Screen.width / 568f);
+    return (int)(points * Screen.width / 568f);
   }
 
   private void OnMessageClose(CEvent e)
@@ -595,12 +593,10 @@ public class movingGround : MonoBehaviour {
 
 
   public static float getBirdSpeed() {
-    float speed;
     if (in_train_mode)
-      speed = train_speed;
+      return train_speed;
     else
-      speed = columnVelocity;
-    return speed;
+      return columnVelocity;
   }
   public static bool getInTrainingMode() {
     return in_train_mode;
